@@ -185,8 +185,8 @@ public class GameController : MonoBehaviour
 			answerLetter[count] = letter;
 
 			//Put all the letters in the button
-			bool isDone = true;
-			while (isDone)
+			bool isSearching = true;
+			while (isSearching)
 			{
 				//generate a random position
 				int position = (int)Random.Range(0.0f, 13.99f);
@@ -195,7 +195,7 @@ public class GameController : MonoBehaviour
 					suggestedLetter[position] = letter;
 					answerPosition.Add (position);
 					alphabet [letter] = true;
-					isDone = false;
+					isSearching = false;
 				}
 			}
 			count++;
@@ -207,18 +207,18 @@ public class GameController : MonoBehaviour
 		{
 			if (!suggestedLetter[count].HasValue)
 			{
-				bool isFound = true;
-				while (isFound)
+				bool isSearching = true;
+				while (isSearching)
 				{
 					int position = (int)Random.Range(0.0f, 25.9f);
 					char newLetter = alphabetArray[position];
-					bool isUnUsed = (bool) alphabet[newLetter];
-					if (!isUnUsed)
+					bool isUsed = (bool) alphabet[newLetter];
+					if (!isUsed)
 					{
 						suggestedLetter[count] = newLetter;
 						extraLetterPosition.Add(count);
 						alphabet[newLetter] = true;
-						isFound = false;
+						isSearching = false;
 					}
 				}
 			}

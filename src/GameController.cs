@@ -349,7 +349,6 @@ public class GameController : MonoBehaviour
 			{
 				UpdateLetterCount();
 				int buttonId = answerPosition[currentLetterCount];
-				RectTransform targetButtonTransform = letterButton[buttonId].GetComponent<RectTransform>();
 				letterButton[buttonId].GetComponent<ButtonController>().RevealLetter();
 				if (!revealStarted)
 				{
